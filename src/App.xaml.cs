@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace WiFi
+{
+    /// <summary>
+    /// Empty application class; no startup logic is defined here.
+    /// </summary>
+    public class App : Application
+    {
+    }
+}
