@@ -20,6 +20,7 @@ namespace WiFi
         {
             InitializeComponent();
             InitializeStrings();
+            DataContext = new FavoritesCollection();
             UpdateFavoritesList();
             // With no favorites, only Close stays usable and it takes the focus.
             if (ListViewFavorites.Items.Count > 0)
@@ -78,6 +79,7 @@ namespace WiFi
                     WindowFavoriteModify windowModifyFavorite = new WindowFavoriteModify(favoriteCopy);
                     windowModifyFavorite.Owner = this;
                     windowModifyFavorite.ShowDialog();
+                    UpdateFavoritesList();
                     Tools.RefreshVisual(this);
                     Tools.RefreshVisual(Owner);
                 }
@@ -193,12 +195,13 @@ namespace WiFi
             }
 
             // The move is done by giving the selected profile the neighbour's stored position, and
-            // the list is expected to be rebuilt in the new order. Selection is then found again
+            // the list is rebuilt in the new order. Selection is then found again
             // by name rather than by adding or subtracting one, because the index of the moved
             // item changes. A nonzero result leaves the selection where it was.
             int result = WiFiConnect.WiFi_SetProfilePosition(favoriteName, otherFavorite.WiFiPosition);
             if (result == 0)
             {
+                UpdateFavoritesList();
                 ListViewFavorites.SelectedIndex = GetIndexOf(favoriteName);
             }
         }
@@ -221,13 +224,14 @@ namespace WiFi
                     // string when the index is out of range.
                     WiFiConnect.WiFi_DeleteProfile(GetNameAt(nListView));
                     // Deleting the last row moves the selection back one row. If the list becomes
-                    // empty, the index becomes -1 and nothing is selected. The count is read after
-                    // the delete call, so this assumes the list has already shrunk by then.
+                    // empty, the index becomes -1 and nothing is selected. The count is read before
+                    // the list is rebuilt, which then keeps the selection at that index.
                     if (nListView >= ListViewFavorites.Items.Count - 1)
                     {
                         nListView--;
                     }
                     ListViewFavorites.SelectedIndex = nListView;
+                    UpdateFavoritesList();
                     ButtonDelete.Focus();
 
                     if (ListViewFavorites.Items.Count == 0)
