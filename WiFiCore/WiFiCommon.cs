@@ -61,14 +61,9 @@ namespace WiFiCore
             if (!networkExists)
                 return;
 
-            string ssid, profile;
             WiFiConnectionState state;
-            byte RSSI;
-            IntPtr pBssidList;
-            WiFiType type;
-            WiFiAuthentication authentication;
-            WiFiEncryption encryption;
-            WiFiConnect.WiFi_GetConnectionInformationEx(out state, out ssid, out RSSI, out profile, out pBssidList, out type, out authentication, out encryption);
+            string profile;
+            WiFiConnect.WiFi_GetConnectionInformationEx(out state, out _, out _, out profile, out _, out _, out _, out _);
             if (state == WiFiConnectionState.CONNECTED && profile == favorite.Name && !reconnect)
                 return;
 

@@ -49,14 +49,7 @@ namespace WiFiCore.Tests
 
         private static string ConnectedProfile()
         {
-            WiFiConnectionState state;
-            string ssid, profile;
-            byte signal;
-            IntPtr list;
-            WiFiType type;
-            WiFiAuthentication authentication;
-            WiFiEncryption encryption;
-            WiFiConnect.WiFi_GetConnectionInformationEx(out state, out ssid, out signal, out profile, out list, out type, out authentication, out encryption);
+            WiFiConnect.WiFi_GetConnectionInformationEx(out WiFiConnectionState state, out _, out _, out string profile, out _, out _, out _, out _);
             return state == WiFiConnectionState.CONNECTED ? profile : null;
         }
 
