@@ -209,7 +209,6 @@ namespace WiFiCore
                     profile = new FavoriteStructure();
                     profile.name = profileName;
                     profile.autoConnect = WiFiConnectionMode.WlanAutoconnectModeAuto;
-                    profile.position = profiles.Count;
                     profiles.Add(profile);
                 }
                 profile.ssid = ssid;
