@@ -32,6 +32,11 @@ namespace WiFi
         /// </summary>
         string formated_half_mac = "";
 
+        /// <summary>
+        /// The first half entered at step 0, kept for step 1.
+        /// </summary>
+        string first_half_mac = "";
+
         private void OnOk(object sender, RoutedEventArgs e)
         {
             // if no networks, show warning
@@ -73,6 +78,7 @@ namespace WiFi
                 if (MatchesFound > 1)
                 {
                     current_step = 1;
+                    first_half_mac = formated_half_mac;
 
                     TextBlockConnectionAssistantInfo.Text = StringTable.GetString("Asistent_step1");
                     mac_editbox.Text = "";
@@ -106,9 +112,9 @@ namespace WiFi
                 {
                     Network n = (Network)myEnumerator.Current;
                     string mac = n.MAC;
-                    // Position 9 is where the second half starts in "XX-XX-XX-YY-YY-YY", after the
-                    // first 8 characters and a separator; the first match wins.
-                    if (mac.ToUpper().IndexOf(formated_half_mac.ToUpper()) == 9)
+                    // The address must start with step 0's half, a separator and this half, as in
+                    // "XX-XX-XX-YY-YY-YY"; the first match wins.
+                    if (mac.ToUpper().IndexOf((first_half_mac + "-" + formated_half_mac).ToUpper()) == 0)
                     {
                         //close one and connect
                         ConnectAndClose(n);

@@ -51,8 +51,8 @@ namespace WiFi
         }
 
         /// <summary>
-        /// Scans first; on a non-zero result from the scan the dialog is not shown, although both
-        /// timers have already been restarted.
+        /// Scans first; on a non-zero result from the scan the dialog is not shown and both timers
+        /// are stopped.
         /// </summary>
         public void ShowDialog()
         {
@@ -67,7 +67,12 @@ namespace WiFi
             timer.Stop();
             timer.Start();
             timerMinShow.Start();
-            if (rval != 0) return;
+            if (rval != 0)
+            {
+                timer.Stop();
+                timerMinShow.Stop();
+                return;
+            }
             base.ShowDialog();
         }
 
@@ -110,6 +115,8 @@ namespace WiFi
                 if (this.Owner != null)
                     ((MainCoreWindow)this.Owner)._radarWindow = null;
                 HasBeenClosed = true;
+                timer.Stop();
+                timerMinShow.Stop();
             }
         }
 
