@@ -425,19 +425,19 @@ namespace WiFi
             int ReturnCode = -1;
             try
             {
-                using (Process QLCProcess = new Process())  // create the process object
+                using (Process process = new Process())  // create the process object
                 {
-                    QLCProcess.StartInfo = new ProcessStartInfo(exeName, args); // create the start info
+                    process.StartInfo = new ProcessStartInfo(exeName, args); // create the start info
                     // With a bare program name the working directory becomes empty, and the shell
                     // resolves the program through its normal search.
-                    QLCProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(exeName);
-                    QLCProcess.StartInfo.ErrorDialog = false;
-                    QLCProcess.StartInfo.UseShellExecute = true;
-                    QLCProcess.StartInfo.CreateNoWindow = true;     // no need to create a window
-                    QLCProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;           // and make it hidden
-                    QLCProcess.Start();                             // start the process
-                    QLCProcess.WaitForExit();                       // wait for it to finish
-                    ReturnCode = QLCProcess.ExitCode;               // and retreive the return code
+                    process.StartInfo.WorkingDirectory = Path.GetDirectoryName(exeName);
+                    process.StartInfo.ErrorDialog = false;
+                    process.StartInfo.UseShellExecute = true;
+                    process.StartInfo.CreateNoWindow = true;     // no need to create a window
+                    process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;           // and make it hidden
+                    process.Start();                             // start the process
+                    process.WaitForExit();                       // wait for it to finish
+                    ReturnCode = process.ExitCode;               // and retreive the return code
                 }
             }
             catch (Exception)
