@@ -104,7 +104,6 @@ namespace WiFi
             }
             else if (current_step == 1)
             {
-                int found = 0;
                 System.Collections.IEnumerator myEnumerator = m_list.GetEnumerator();
                 myEnumerator.Reset();
 
@@ -123,14 +122,11 @@ namespace WiFi
                     }
                 }
 
-                if (found == 0)
-                {
-                    warning_text.Visibility = Visibility.Visible;
-                    Btn_ok.Content = StringTable.GetString("Retry");
-                    mac_editbox.SelectAll();
-                    mac_editbox.Focus();
-                    return;
-                }
+                warning_text.Visibility = Visibility.Visible;
+                Btn_ok.Content = StringTable.GetString("Retry");
+                mac_editbox.SelectAll();
+                mac_editbox.Focus();
+                return;
             }
 
             this.Close();
@@ -221,7 +217,7 @@ namespace WiFi
             //
             // NOW ATTEMPT NORMAL CONNECT
             //
-            WiFiConnect.WiFi_ConnectToNetworkAsync(networkInfo.SSID, networkInfo.TypeAsEnum, mode, (WiFiAuthentication)networkInfo.Authentication, (WiFiEncryption)networkInfo.Encryption,
+            WiFiConnect.WiFi_ConnectToNetworkAsync(networkInfo.SSID, networkInfo.TypeAsEnum, mode, networkInfo.Authentication, networkInfo.Encryption,
                 securitykey, networkInfo.SSID);
 
             // be gone
